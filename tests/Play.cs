@@ -1,0 +1,38 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine is one per process, as in Unity: tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>A round of the example's game, driven by its typed commands.</summary>
+public class Play
+{
+    public readonly StringWriter Screen = new StringWriter();
+    public readonly Game Game;
+
+    public Play(int seed)
+    {
+        Game = new Game(Screen);
+        Game.Run("seed " + seed);
+    }
+
+    public LakeScene Scene => Game.Scene;
+    public Player Player => Scene.Player;
+    public Bobber Bobber => Object.FindObjectOfType<Bobber>();
+
+    public Play Run(params string[] commands)
+    {
+        foreach (string command in commands) Game.Run(command);
+        return this;
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most the given seconds of play.</summary>
+    public bool Until(System.Func<bool> condition, float seconds = 10)
+    {
+        for (int i = 0; i < seconds * 60 && !condition(); i++) Game.Frames(1);
+        return condition();
+    }
+
+    public Play Cast(float holdSeconds = 1.5f) => Run("hold", "wait " + holdSeconds, "release", "wait 4");
+}
