@@ -20,10 +20,7 @@ public class Game
     {
         this.output = output;
         Host.onLog = line => Print("log: " + line);
-        Host.quitRequested = false;
-        Host.SetMouseButton(0, false);
-        Host.SetMouseButton(1, false);
-        Host.SetMouseMotion(0, 0);
+        Host.Reset();
         LakeScene.Register();
         SceneManager.LoadScene(LakeScene.Name);
     }
@@ -80,8 +77,8 @@ public class Game
     {
         for (int i = 0; i < count && !Host.quitRequested; i++)
         {
-            Host.Frame();
             frames++;
+            Host.Frame();
             Report();
         }
     }

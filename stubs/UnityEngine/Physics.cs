@@ -135,6 +135,13 @@ namespace UnityEngine
             return hitInfo.collider != null;
         }
 
+        internal static void Reset()
+        {
+            accumulator = 0;
+            contacts.Clear();
+            overlaps.Clear();
+        }
+
         static List<Collider> Colliders() =>
             World.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<Collider>().ToList();
 
