@@ -90,7 +90,7 @@ public class LakeScene
         Player = camera.GetComponent<Player>();
         Player.gameManager = GameManager;
         Player.CastChargeTime = 2;
-        Player.reelForce = 3;
+        Player.reelForce = 6;
         Player.BobberPointer = pointer.transform;
         Player.rodCamera = rodCamera.GetComponent<Camera>();
         Player.myLine = Line;

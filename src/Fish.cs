@@ -182,8 +182,8 @@ public class Fish : MonoBehaviour {
                     target.Bobber_Model.gameObject.SetActive(false);
                     fishModel.SetActive(false);                    
                     target.DoSmallSplash();
-                    // Freezing the bobber's position stops the launch physics once it has landed.
-                    target.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePosition;
+                    // Freezing the bobber's rotation stops the tumble of a fling once it has landed.
+                    target.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
                     target.transform.rotation = Quaternion.identity;
                 }
                 break;
