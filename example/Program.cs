@@ -103,6 +103,7 @@ public class Game
             ["message"] = Scene.MessagePanel.activeSelf ? OneLine(ui.GetComponent<GameMessageDisplay>().messageLabel.text) : "(none)",
             ["hooking ring"] = ui.HookingRing.gameObject.activeSelf ? "shown" : "hidden",
             ["bobber"] = !bobber ? "on the rod" : bobber.IsOnWater ? "on the water" : "in the air",
+            ["boat"] = $"at ({Scene.Rig.transform.position.x:F1}, {Scene.Rig.transform.position.z:F1})",
             ["fish in the lake"] = UnityEngine.Object.FindObjectsOfType<Fish>().Length + "",
             ["end"] = ui.UI_Ended.activeSelf ? ui.totalFishCaught.text + ", " + ui.totalScoreText.text : "",
         };

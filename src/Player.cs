@@ -142,6 +142,10 @@ public class Player : MonoBehaviour {
 				{
 					SetState(PlayerState.WindUp);
 				}
+				else if (Input.GetMouseButtonDown(1))
+				{
+					SetState(PlayerState.Teleporting);
+				}
 				break;
 
 			case PlayerState.WindUp:
