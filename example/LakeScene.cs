@@ -17,7 +17,6 @@ public class LakeScene
     public GameManager GameManager;
     public UIManager UIManager;
     public FishSpawner Spawner;
-    public Bobber BobberPrefab;
     public Text Timer;
     public Image TeleportFader;
     public Blur Blur;
@@ -75,7 +74,6 @@ public class LakeScene
         GameObject bobberGraphic = Make("BobberGraphic", tip, new Vector3(0, -0.3f, 0), typeof(Renderer));
         GameObject music = Make("Music", null, Vector3.zero, typeof(AudioSource));
 
-        BobberPrefab = MakeBobber();
         Spawner = Make("FishSpawner", null, new Vector3(0, -0.5f, 0), typeof(FishSpawner)).GetComponent<FishSpawner>();
         Spawner.fishPrefab = MakeFish();
         Spawner.FishCount = 30;
@@ -96,7 +94,7 @@ public class LakeScene
         Player.myLine = Line;
         Player.PitchPivot = pitch.transform;
         Player.YawPivot = yaw.transform;
-        Player.CastingBobber = BobberPrefab;
+        Player.CastingBobber = MakeBobber();
         Player.BobberGraphic = bobberGraphic;
         Player.TeleportFader = TeleportFader;
         Player.snd_FishHooked = Clip("FishHooked");

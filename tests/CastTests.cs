@@ -3,8 +3,6 @@ using Xunit;
 
 public class CastTests
 {
-    static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0; return Vector3.Distance(a, b); }
-
     [Fact]
     public void StartingARoundSpawnsTheFishCountsDownAndShowsTheCastHint()
     {
@@ -14,7 +12,7 @@ public class CastTests
         Assert.Equal(spawner.FishCount, fish.Length);
         foreach (Fish f in fish)
         {
-            Assert.InRange(Flat(f.transform.position, spawner.transform.position), spawner.spawnRangeMin, spawner.spawnRange);
+            Assert.InRange(Play.Flat(f.transform.position, spawner.transform.position), spawner.spawnRangeMin, spawner.spawnRange);
             Assert.Contains(f.GetName(), spawner.fishTypeNames);
             Assert.InRange(f.FishLength, spawner.minFishLength, spawner.maxFishLength - 1);
             Assert.Equal(3 * f.FishLengthPct, f.fishModel.transform.localScale.x, 4);
@@ -46,7 +44,7 @@ public class CastTests
         Assert.True(bobber.splash.activeSelf);
         Assert.True(bobber.idleRipples.isPlaying);
         Assert.StartsWith("Controls:", play.Scene.UIManager.hintMessageText.text);
-        Assert.InRange(Flat(bobber.transform.position, player.transform.position), 8, 30);
+        Assert.InRange(play.Out, 8, 30);
         LineRenderer line = play.Scene.Line.GetComponent<LineRenderer>();
         Assert.Equal(play.Scene.Line.transform.position, line.GetPosition(0));
         Assert.Equal(bobber.Bobber_Model.position, line.GetPosition(1));
@@ -62,7 +60,7 @@ public class CastTests
         {
             var play = new Play(2).Run("hold", "wait 1", "release", "wait 0.3").Run(flight);
             Assert.True(play.Until(() => play.Bobber.IsOnWater));
-            return Flat(play.Bobber.transform.position, play.Player.transform.position);
+            return play.Out;
         }
         Assert.True(Landing("hold", "wait 0.1", "release") < Landing() - 2);
     }

@@ -1,12 +1,9 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using State = Player.PlayerState;
 
 public class FishTests
 {
-    static float Out(Play play) { Vector3 d = play.Bobber.transform.position - play.Player.transform.position; d.y = 0; return d.magnitude; }
-
     static Fish Hook(Play play)
     {
         Assert.True(play.Until(() => play.Player.playerState == State.FishBiting, 15));
@@ -26,9 +23,9 @@ public class FishTests
         Assert.Equal(play.Player.fishOnLineMusic, play.Player.musicAudioSource.clip);
         Assert.True(play.Player.musicAudioSource.isPlaying);
         Assert.Equal(State.FishOn, play.Player.playerState);
-        float hooked = Out(play);
+        float hooked = play.Out;
         play.Run("wait 1");
-        Assert.True(Out(play) > hooked);
+        Assert.True(play.Out > hooked);
 
         play.Run("hold");
         Assert.Equal(State.Fighting, play.Player.playerState);
@@ -56,7 +53,7 @@ public class FishTests
         Fish fish = Hook(play);
         Assert.True(fish.FishLengthPct > 0.33f);
         play.Run("hold");
-        while (play.Until(() => play.Player.playerState == State.FishJump, 60) && Out(play) > 9)
+        while (play.Until(() => play.Player.playerState == State.FishJump, 60) && play.Out > 9)
             Assert.True(play.Until(() => play.Player.playerState != State.FishJump, 5));
         Assert.True(play.Bobber.rigidBody.velocity.y > 0);
         play.Run("wait 0.2", "mouse 0 10 5");

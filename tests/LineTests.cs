@@ -1,20 +1,17 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using State = Player.PlayerState;
 
 public class LineTests
 {
-    static float Out(Play play) { Vector3 d = play.Bobber.transform.position - play.Player.transform.position; d.y = 0; return d.magnitude; }
-
     [Fact]
     public void ReelingInAnEmptyLineBringsTheBobberBackToTheRod()
     {
         var play = new Play(4).Cast();
-        float landed = Out(play);
+        float landed = play.Out;
         play.Run("hold", "wait 1");
         Assert.Equal(State.Reeling, play.Player.playerState);
-        Assert.True(Out(play) < landed - 2);
+        Assert.True(play.Out < landed - 2);
         play.Run("release");
         Assert.Equal(State.Waiting, play.Player.playerState);
 
@@ -33,7 +30,7 @@ public class LineTests
     public void ATugHopsTheBobberTowardTheRodAndWaitsForItToLand()
     {
         var play = new Play(3).Cast();
-        float landed = Out(play);
+        float landed = play.Out;
         play.Run("mouse 0 10 5");
         Assert.Equal(State.TugDebounce, play.Player.playerState);
         float tugged = Time.timeSinceLevelLoad;
@@ -45,7 +42,7 @@ public class LineTests
         Assert.True(play.Until(() => play.Player.playerState == State.Waiting, 3));
         Assert.True(play.Bobber.IsOnWater);
         Assert.True(Time.timeSinceLevelLoad >= tugged + 1);
-        Assert.True(Out(play) < landed - 3);
+        Assert.True(play.Out < landed - 3);
     }
 
     [Fact]

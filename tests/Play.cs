@@ -21,6 +21,11 @@ public class Play
     public Player Player => Scene.Player;
     public Bobber Bobber => Object.FindObjectOfType<Bobber>();
 
+    public static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0; return Vector3.Distance(a, b); }
+
+    /// <summary>How far out the bobber is, across the water.</summary>
+    public float Out => Flat(Bobber.transform.position, Player.transform.position);
+
     public Play Run(params string[] commands)
     {
         foreach (string command in commands) Game.Run(command);

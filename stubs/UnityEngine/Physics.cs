@@ -21,9 +21,7 @@ namespace UnityEngine
         public Vector3 velocity;
         public float mass = 1;
         public float drag;
-        public float angularDrag = 0.05f;
         public bool isKinematic;
-        public bool useGravity = true;
         public RigidbodyConstraints constraints;
         internal Vector3 force, torque, angularVelocity;
 
@@ -103,7 +101,6 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject { get; internal set; }
-        public Collider collider { get; internal set; }
     }
 
     public struct Ray
@@ -122,7 +119,7 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        const float FixedDeltaTime = 0.02f, ContactOffset = 0.01f;
+        const float FixedDeltaTime = 0.02f, ContactOffset = 0.01f, AngularDrag = 0.05f;
         static float accumulator;
         static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>(), overlaps = new HashSet<(Collider, Collider)>();
 
@@ -168,10 +165,10 @@ namespace UnityEngine
                 Vector3 force = body.force, torque = body.torque;
                 body.force = body.torque = Vector3.zero;
                 if (body.isKinematic) continue;
-                Vector3 v = body.velocity + force / body.mass * dt + (body.useGravity ? gravity * dt : Vector3.zero);
+                Vector3 v = body.velocity + force / body.mass * dt + gravity * dt;
                 body.velocity = Free(v * MathF.Max(0, 1 - body.drag * dt), body.constraints, 2);
                 Vector3 spin = body.angularVelocity + torque / body.mass * dt;
-                body.angularVelocity = Free(spin * MathF.Max(0, 1 - body.angularDrag * dt), body.constraints, 16);
+                body.angularVelocity = Free(spin * MathF.Max(0, 1 - AngularDrag * dt), body.constraints, 16);
                 body.transform.position += body.velocity * dt;
                 if (body.angularVelocity.sqrMagnitude > 1e-12f)
                     body.transform.rotation = Quaternion.AngleAxis(body.angularVelocity.magnitude * dt * 180 / MathF.PI, body.angularVelocity) * body.transform.rotation;
@@ -215,7 +212,7 @@ namespace UnityEngine
             foreach (var (self, other) in new[] { (a, b), (b, a) })
             {
                 if (!Alive((self, other))) return;
-                object arg = collision ? new Collision { gameObject = other.gameObject, collider = other } : other;
+                object arg = collision ? new Collision { gameObject = other.gameObject } : other;
                 World.SendToObject(self.gameObject, message, arg);
                 Rigidbody body = self.attachedRigidbody;
                 if (body != null && body.gameObject != self.gameObject) World.SendToObject(body.gameObject, message, arg);

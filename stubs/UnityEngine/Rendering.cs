@@ -51,20 +51,15 @@ namespace UnityEngine
                 if (!ownMaterial) { sharedMaterial = new Material(sharedMaterial); ownMaterial = true; }
                 return sharedMaterial;
             }
-            set { sharedMaterial = value; ownMaterial = true; }
         }
-
-        internal override void Cloned() { ownMaterial = false; }
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[0];
-        public int positionCount => positions.Length;
         public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
         public Vector3 GetPosition(int index) => positions[index];
-        internal override void Cloned() { base.Cloned(); positions = (Vector3[])positions.Clone(); }
     }
 
     public class Mesh : Object
@@ -87,7 +82,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, int> integers = new Dictionary<string, int>();
         public void SetInteger(string name, int value) { integers[name] = value; }
-        public int GetInteger(string name) => integers.TryGetValue(name, out int v) ? v : 0;
     }
 
     public class ParticleSystem : Component
