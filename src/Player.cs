@@ -313,7 +313,7 @@ public class Player : MonoBehaviour {
     {
         
 		//check for if we have a fish on the line, if we do apply pull forces (implies Fighting or Fish On state)
-		if (myFish != null && playerState == PlayerState.FishOn || playerState == PlayerState.Fighting)
+		if (myFish != null && (playerState == PlayerState.FishOn || playerState == PlayerState.Fighting))
 		{
 			if (Time.timeSinceLevelLoad > fightTimer)
 			{

@@ -77,6 +77,17 @@ public class FishTests
     }
 
     [Fact]
+    public void AFightWithNoFishLeftOnTheLineStillReelsIn()
+    {
+        // A fish bites while a tug is in the air and is lost; the tug's end then finds another
+        // fish drawn to the bobber, which swims off while the line is reeled.
+        var play = new Play(21).Run("hold", "wait 1.5", "release", "wait 6", "mouse 0 10 5", "hold", "wait 10");
+        Assert.Contains("state: Fighting", play.Screen.ToString());
+        Assert.Equal(State.Idle, play.Player.playerState);
+        Assert.DoesNotContain("Exception", play.Screen.ToString());
+    }
+
+    [Fact]
     public void TheScoreIsTheLengthRoundedToTenthsThenToWholesAtLeastTen()
     {
         var play = new Play(1).Run("wait 0.02");
