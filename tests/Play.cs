@@ -39,5 +39,5 @@ public class Play
         return condition();
     }
 
-    public Play Cast(float holdSeconds = 1.5f) => Run("hold", "wait " + holdSeconds, "release", "wait 4");
+    public Play Cast() => Run("hold", "wait 1.5", "release", "wait 4");
 }
