@@ -10,10 +10,9 @@ namespace UnityEngine
 {
     public class Object
     {
-        string objectName;
         internal bool destroyed;
 
-        public string name { get => objectName; set => objectName = value; }
+        public string name { get; set; }
 
         static bool IsNull(Object o) => o is null || o.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
@@ -77,12 +76,12 @@ namespace UnityEngine
         }
 
         public static Object FindObjectOfType(Type type) =>
-            World.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).FirstOrDefault(type.IsInstanceOfType);
+            World.Active().FirstOrDefault(type.IsInstanceOfType);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
-            World.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>().ToArray();
+            World.Active().OfType<T>().ToArray();
     }
 
     public sealed class GameObject : Object

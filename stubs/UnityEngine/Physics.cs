@@ -140,7 +140,7 @@ namespace UnityEngine
         }
 
         static List<Collider> Colliders() =>
-            World.objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<Collider>().ToList();
+            World.Active().OfType<Collider>().ToList();
 
         /// <summary>Runs the fixed steps that the scaled time of this frame holds.</summary>
         internal static void Simulate()
@@ -160,7 +160,7 @@ namespace UnityEngine
         {
             List<Collider> colliders = Colliders();
             var touching = new HashSet<(Collider, Collider)>();
-            foreach (Rigidbody body in World.objects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Rigidbody>()).Where(b => b).ToList())
+            foreach (Rigidbody body in World.Active().OfType<Rigidbody>().ToList())
             {
                 Vector3 force = body.force, torque = body.torque;
                 body.force = body.torque = Vector3.zero;

@@ -12,7 +12,7 @@ namespace UnityEngine
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main =>
-            World.objects.Where(go => go.activeInHierarchy && go.CompareTag("MainCamera")).Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c && c.enabled);
+            World.Active().OfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.CompareTag("MainCamera"));
 
         public Ray ScreenPointToRay(Vector3 position)
         {
