@@ -134,8 +134,8 @@ namespace UnityEngine
             var component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
             components.Add(component);
-            if (!World.building && component is MonoBehaviour behaviour && activeInHierarchy)
-                World.Send(behaviour, "Awake", awaking: true);
+            if (!World.building)
+                World.Awake(this);
             return component;
         }
     }

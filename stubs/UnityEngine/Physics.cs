@@ -159,6 +159,7 @@ namespace UnityEngine
         static void Step(float dt)
         {
             List<Collider> colliders = Colliders();
+            Dictionary<Collider, Rigidbody> bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
             var touching = new HashSet<(Collider, Collider)>();
             foreach (Rigidbody body in World.Active().OfType<Rigidbody>().ToList())
             {
@@ -173,8 +174,8 @@ namespace UnityEngine
                 if (body.angularVelocity.sqrMagnitude > 1e-12f)
                     body.transform.rotation = Quaternion.AngleAxis(body.angularVelocity.magnitude * dt * 180 / MathF.PI, body.angularVelocity) * body.transform.rotation;
 
-                foreach (Collider own in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == body))
-                    foreach (Collider other in colliders.Where(c => !c.isTrigger && c.attachedRigidbody != body))
+                foreach (Collider own in colliders.Where(c => !c.isTrigger && bodyOf[c] == body))
+                    foreach (Collider other in colliders.Where(c => !c.isTrigger && bodyOf[c] != body))
                     {
                         float depth = Penetration(own, other, out Vector3 normal);
                         if (depth > -ContactOffset) touching.Add((own, other));
@@ -190,7 +191,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = bodyOf[a], rb = bodyOf[b];
                     if ((a.isTrigger || b.isTrigger) && (ra != null || rb != null) && ra != rb && Penetration(a, b, out _) > 0)
                         overlapping.Add((a, b));
                 }
