@@ -384,8 +384,6 @@ public class Player : MonoBehaviour {
 
 	void DoTug(float pullInputForce)
 	{
-		didJumpTug = true;
-
 		// WaitForTug holds TugDebounce at least 1 second from here.
 		tugTimer = Time.timeSinceLevelLoad + 1;
 		didTug = true;
@@ -417,6 +415,7 @@ public class Player : MonoBehaviour {
 		}
 		else if (playerState == PlayerState.FishJump)
 		{
+			didJumpTug = true;
 			// During a jump the fling goes toward the camera, and releasing the constraints plus
 			// an off-centre force makes the bobber tumble.
 			pullDirection = (Camera.main.transform.position - myBobber.transform.position).normalized * pullForce;
@@ -679,11 +678,12 @@ public class Player : MonoBehaviour {
 
     public IEnumerator Fade(Image img, Color fadeTo, float duration)
     {
+        Color fadeFrom = img.color;
+        float fadeStart = Time.timeSinceLevelLoad;
         while (img.color != fadeTo)
         {
-            // Moves a fixed fraction of the remaining gap each frame, not per second, and ends
-            // only on exact colour equality.
-            img.color = Color.Lerp(img.color, fadeTo, duration);
+            // Blends from the starting colour over duration seconds, reaching fadeTo at the end.
+            img.color = Color.Lerp(fadeFrom, fadeTo, (Time.timeSinceLevelLoad - fadeStart) / duration);
             yield return null;
         }
     }
