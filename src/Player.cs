@@ -96,7 +96,7 @@ public class Player : MonoBehaviour {
 
 	Fish myFish;
 
-	public delegate void PlayerStateChanged(PlayerState newState, PlayerState oldState);
+	public delegate void PlayerStateChanged(PlayerState oldState, PlayerState newState);
 
 	public event PlayerStateChanged onPlayerStateChanged = delegate { };
 
@@ -560,7 +560,6 @@ public class Player : MonoBehaviour {
                 break;
 		}
 
-		// The event passes old, new order, the reverse of the delegate's declared parameter names.
 		onPlayerStateChanged(oldState, playerState);
 
 	}
