@@ -38,7 +38,7 @@ public class GameMessageDisplay : MonoBehaviour {
     {
         if(!_instance)
         {
-            _instance = FindObjectOfType(typeof (GameMessageDisplay)) as GameMessageDisplay;
+            _instance = FindObjectOfType<GameMessageDisplay>();
         }
 
         return _instance;
@@ -77,8 +77,6 @@ public class GameMessageDisplay : MonoBehaviour {
         // Set the message
         this.messageLabel.text = message;
 
-        // Set the text
-        this.messageLabel.text = message;
         // Start the animation coroutine.
         StartCoroutine(Animation(duration));
     }
@@ -106,7 +104,7 @@ public class GameMessageDisplay : MonoBehaviour {
     /// <summary>
     /// This is the function that moves the panel.
     /// </summary>
-    IEnumerator Move(Vector3 StartPosition, Vector3 EndPositon)
+    IEnumerator Move(Vector3 StartPosition, Vector3 EndPosition)
     {
         float time = 1f;
         float t = 0f;
@@ -116,7 +114,7 @@ public class GameMessageDisplay : MonoBehaviour {
             // about 1 second.
             t += Time.unscaledDeltaTime/time;
             // SmoothStep applied twice gives a sharper ease in and out than a single SmoothStep.
-            Panel.transform.GetComponent<RectTransform>().anchoredPosition = Vector3.Lerp(StartPosition, EndPositon, Mathf.SmoothStep(0, 1, Mathf.SmoothStep(0, 1, t)));
+            Panel.transform.GetComponent<RectTransform>().anchoredPosition = Vector3.Lerp(StartPosition, EndPosition, Mathf.SmoothStep(0, 1, Mathf.SmoothStep(0, 1, t)));
             yield return 0;
         }
     }
@@ -137,8 +135,8 @@ public class GameMessageDisplay : MonoBehaviour {
             // The next message is only taken once the current animation has fully finished.
             if(!this.isShowingMessage)
             {
-                var tmp = pendingMessages.Dequeue();
-                ActivateWithMessage(tmp.msg, tmp.displayDuration);
+                var nextMessage = pendingMessages.Dequeue();
+                ActivateWithMessage(nextMessage.msg, nextMessage.displayDuration);
             }
         }
     }
