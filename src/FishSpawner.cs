@@ -27,7 +27,7 @@ public class FishSpawner : MonoBehaviour {
         Vector3 newPos = transform.position + forwardRot;
         newPos.y = transform.position.y;
 
-        Fish fish = Instantiate(fishPrefab, newPos, Quaternion.identity) as Fish;
+        Fish fish = Instantiate(fishPrefab, newPos, Quaternion.identity);
         // The integer overload of Random.Range excludes the maximum, so lengths run from
         // minFishLength to maxFishLength - 1.
         fish.Init(this.fishTypeNames[UnityEngine.Random.Range(0, fishTypeNames.Length)], UnityEngine.Random.Range(minFishLength, maxFishLength));

@@ -117,7 +117,7 @@ public class Player : MonoBehaviour {
     {
         if (!instance)
         {
-            instance = FindObjectOfType(typeof(Player)) as Player;
+            instance = FindObjectOfType<Player>();
         }
 
         return instance;
