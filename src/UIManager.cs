@@ -31,7 +31,6 @@ public class UIManager : MonoBehaviour {
 		player.onFishCaught += onFishCaught;
 
 
-		player = FindObjectOfType<Player>();
 		player.onFishBiting += onFishBiting;
 
 		ShowMessage("Left mouse: cast (hold to charge.)", 3);
@@ -112,7 +111,6 @@ public class UIManager : MonoBehaviour {
 
 	void ShowTotalFish()
 	{
-		Player player = FindObjectOfType<Player>();
 		totalFishCaught.text = "Total fish caught: " + player.GetTotalFish();
 	}
 }
